@@ -4,6 +4,299 @@ using System.Collections.Generic;
 
 public sealed partial class EnergyIslandDemo : MonoBehaviour
 {
+    public enum CameraView { Overview, Wind, Solar, Storage }
+
+    /// <summary>
+    /// Plain values for the QA captures; JsonUtility writes every public field.
+    /// </summary>
+    [System.Serializable]
+    public sealed class RuntimeSnapshot
+    {
+        public string view, materialShader;
+        public bool paused;
+        public int frameCount, frameRateTarget, windTurbines, solarModules, batteryContainers, sceneRenderers, staticBatchCandidates, staticBatchRenderers;
+        public float simulationSeconds, rotorDegrees, windMegawatts, solarMegawatts, gridMegawatts, batteryStateOfCharge;
+        public Vector3 cameraPosition, cameraFocus;
+    }
+
+    /// <summary>
+    /// Collects vertices, corner UVs and one index list per submesh; every quad and triangle gets
+    /// its own vertices, so faces stay flat shaded.
+    /// </summary>
+    private sealed class EnvMeshBuilder
+    {
+        public readonly List<Vector3> vertices = new List<Vector3>();
+        public readonly List<Vector2> uv = new List<Vector2>();
+        public readonly List<int>[] indices;
+
+        public EnvMeshBuilder(int submeshes)
+        {
+            indices = new List<int>[submeshes];
+            for (int s = 0; s < submeshes; s++) indices[s] = new List<int>();
+        }
+
+        // Corners go round the perimeter; both triangles share corner a, as in IndustrialQuad.
+        public void Quad(Vector3 a, Vector3 b, Vector3 c, Vector3 d, int submesh)
+        {
+            int offset = vertices.Count;
+            vertices.Add(a); vertices.Add(b); vertices.Add(c); vertices.Add(d);
+            uv.Add(Vector2.zero); uv.Add(Vector2.up); uv.Add(Vector2.one); uv.Add(Vector2.right);
+            indices[submesh].AddRange(new[] { offset, offset + 1, offset + 2, offset, offset + 2, offset + 3 });
+        }
+
+        public void Triangle(Vector3 a, Vector3 b, Vector3 c, int submesh)
+        {
+            int offset = vertices.Count;
+            vertices.Add(a); vertices.Add(b); vertices.Add(c);
+            uv.Add(Vector2.zero); uv.Add(Vector2.up); uv.Add(Vector2.one);
+            indices[submesh].AddRange(new[] { offset, offset + 1, offset + 2 });
+        }
+    }
+
+    /// <summary>
+    /// A value type, so a target can start as a copy of the captured original and change only
+    /// the fields its weather overrides.
+    /// </summary>
+    private struct EducationAtmosphere
+    {
+        public float sun, shadow, density, reflection, exposure;
+        public Color sunColor, sky, equator, ground, fog, tint;
+    }
+
+    private struct ExplorationMotion
+    {
+        public Transform transform;
+        public Vector3 home, open, homeScale, openScale;
+        public Quaternion homeRotation, openRotation;
+    }
+
+    private struct ExplorationRendererState { public Renderer renderer; public bool enabled; }
+    private struct ExplorationColliderState { public Collider collider; public bool enabled; }
+
+    private sealed class ExplorationCombine
+    {
+        public readonly List<CombineInstance> sources = new List<CombineInstance>();
+        public bool castsShadow;
+    }
+
+    private struct ExplorationCachedMesh { public Mesh mesh; public Material material; public bool castsShadow; }
+
+    private sealed class ExplorationCachedGroup
+    {
+        public string name;
+        public int partIndex;
+        public ExplorationMotion pose;
+        public Vector3 anchor;
+        public ExplorationCachedMesh[] geometry;
+    }
+
+    // 24 waypoints times 3 interpolated segments; see CreateNaturalIsland.
+    private const int EnvCoastSegments = 72;
+    private const int EducationRainLimit = 320;
+    private const int EducationSnowLimit = 180;
+    private static readonly int WeatherExposureId = Shader.PropertyToID("_Exposure");
+    private static readonly int WeatherTintId = Shader.PropertyToID("_Tint");
+    // The six teaching parts of each station are the learning catalog's parts, in its order.
+    private static readonly string[][] explorationNames = { PartNames(0), PartNames(1), PartNames(2) };
+
+    /// <summary>
+    /// Set by a host component (the game) that draws its own interface and forwards input.
+    /// </summary>
+    public bool externalControls;
+    public bool showInterface = true;
+    public int targetFrameRate = 60;
+    public int InspectionStation { get; private set; } = -1;
+
+    private Camera sceneCamera;
+    private Light gameSun;
+    private Transform sceneRoot;
+    private Material white, metal, darkMetal, concrete, darkConcrete, gravel, ground, glass, solar, solarRim, green, orange, cyan, grass, bark, water;
+    private Material healthSignal, burstSignal, responseSignal, contractSignal;
+    private Material envStone, envWetStone, envEarth, envLeaves, envDryLeaves, envTwigs;
+    private Material industrialCladding, industrialTrim, industrialRoof, industrialGlass, industrialPorcelain;
+    private Material explorationCopper, explorationBoard, explorationRubber, explorationGlass, explorationCell, explorationFire;
+    private Mesh solarFrameMesh, industrialBlade, industrialNacelle, industrialSpinner, industrialTower, industrialFan;
+    private readonly List<Material> ownedMaterials = new List<Material>();
+    private readonly List<Mesh> ownedMeshes = new List<Mesh>();
+    private readonly Dictionary<Material, float> surfaceTiles = new Dictionary<Material, float>();
+    private readonly Dictionary<string, Mesh> uvMeshes = new Dictionary<string, Mesh>();
+    private readonly Dictionary<Collider, CameraView> pickTargets = new Dictionary<Collider, CameraView>();
+    private readonly List<Transform> rotors = new List<Transform>();
+    private Vector3[][] envCoast;
+    private int envTriangles, industrialTriangles, staticBatchCandidates, staticBatchRenderers, demoFrames;
+
+    private CameraView activeView;
+    private string activeViewText;
+    private Vector3 orbitFocus, goalFocus;
+    private float yaw, goalYaw, pitch, goalPitch, distance, goalDistance;
+    private bool dragging, paused, windOffline;
+    private float dragDistance, simulatedTime, telemetryClock;
+    private float windSpeed, windOutput, solarOutput, storagePower, storageSoc, gridOutput;
+    private string windText, solarText, storageText, gridText, windSpeedText, storagePowerText, clockText, fpsText;
+
+    private Texture2D uiPixel;
+    private Font uiFont;
+    private GUIStyle titleStyle, captionStyle, bodyStyle, smallStyle, numberStyle, chipStyle, buttonStyle;
+    private bool stylesReady;
+    private float uiScale = 1f;
+    private Rect topBar, leftPanel, rightPanel, bottomBar;
+
+    private readonly Transform[] explorationParts = new Transform[6];
+    private readonly Vector3[] explorationAnchors = new Vector3[6];
+    private readonly Transform[] explorationDefaults = new Transform[3];
+    private readonly ExplorationCachedGroup[][] explorationGeometry = new ExplorationCachedGroup[3][];
+    private readonly List<ExplorationMotion> explorationMotions = new List<ExplorationMotion>();
+    private readonly List<ExplorationRendererState> explorationHidden = new List<ExplorationRendererState>();
+    private readonly List<ExplorationColliderState> explorationHiddenColliders = new List<ExplorationColliderState>();
+    private Transform explorationRoot, explorationSelected;
+    private Vector3 explorationSavedFocus;
+    private float explorationSavedYaw, explorationSavedPitch, explorationSavedDistance, explorationBlend;
+    private CameraView explorationSavedView;
+    private string explorationSavedViewText;
+
+    private EducationAtmosphere educationOriginal, educationCurrent;
+    private Material educationOriginalSky, educationSky, educationRainMaterial, educationSnowMaterial;
+    private AmbientMode educationOriginalAmbientMode;
+    private FogMode educationOriginalFogMode;
+    private bool educationOriginalFog;
+    private Color educationOriginalBackground;
+    private Mesh educationPrecipitationMesh, educationSnowCoverMesh;
+    private MeshRenderer educationPrecipitationRenderer, educationSnowCoverRenderer;
+    private Vector3[] educationParticlePositions, educationParticleVertices, educationSnowCoverVertices, educationSnowCoverBase, educationSnowCoverCentres;
+    private float[] educationParticlePhases;
+    private int educationParticleKind = -1, educationParticleCount;
+    private float educationParticleAmount, educationParticleDepthScale = 1f, educationWeatherClock, educationSnowAmount;
+    private uint educationRandom = 2463534242u;
+
+    static string[] PartNames(int station)
+    {
+        return System.Array.ConvertAll(EnergyLearningCatalog.GetDevice(station).Parts, part => part.Name);
+    }
+
+    void Awake()
+    {
+        sceneCamera = new GameObject("Island camera").AddComponent<Camera>();
+        sceneCamera.transform.SetParent(transform, false);
+        sceneCamera.nearClipPlane = .3f; sceneCamera.farClipPlane = 600f;
+        sceneCamera.backgroundColor = RenderSettings.fogColor = new Color(.38f, .46f, .51f);
+        gameSun = new GameObject("Sun").AddComponent<Light>();
+        gameSun.transform.SetParent(transform, false);
+        gameSun.transform.rotation = Quaternion.Euler(48f, -32f, 0f);
+        gameSun.type = LightType.Directional; gameSun.shadows = LightShadows.Soft;
+        gameSun.intensity = 1.5f; gameSun.color = new Color(1f, .95f, .84f); gameSun.shadowStrength = .8f;
+        sceneRoot = new GameObject("ENERGY ISLAND / scene").transform;
+        sceneRoot.SetParent(transform, false);
+
+        // Metal, concrete and gravel register their tile size, so cubes and cylinders made of
+        // them get metre-scaled UVs (see Shape).
+        white = MakeMaterial("Turbine white composite", new Color(.86f, .88f, .87f), .05f, .55f, 0f);
+        metal = MakeSurfaceMaterial("Galvanised steel", "galvanised_steel", new Color(.58f, .61f, .62f), 1.2f, .8f, .45f, .5f);
+        darkMetal = MakeMaterial("Dark painted steel", new Color(.16f, .19f, .21f), .5f, .35f, 0f);
+        concrete = MakeSurfaceMaterial("Cast concrete", "concrete_pavement", new Color(.62f, .62f, .59f), 3f, 0f, .25f, .6f);
+        darkConcrete = MakeSurfaceMaterial("Weathered dark concrete", "concrete_pavement", new Color(.38f, .39f, .38f), 3f, 0f, .2f, .6f);
+        gravel = MakeSurfaceMaterial("Drainage gravel", "gravel_aggregate", new Color(.47f, .46f, .42f), 1.5f, 0f, .12f, 1f);
+        ground = MakeSurfaceMaterial("Compacted site ground", "coast_sand_05", new Color(.55f, .53f, .45f), 8f, 0f, .2f, .6f);
+        glass = MakeMaterial("Tinted glazing", new Color(.1f, .16f, .2f), .1f, .9f, 0f);
+        solar = MakeMaterial("Photovoltaic cell glass", new Color(.05f, .1f, .18f), .3f, .85f, 0f);
+        solarRim = MakeMaterial("Anodised PV frame", new Color(.72f, .75f, .77f), .8f, .5f, 0f);
+        green = MakeMaterial("Status green", new Color(.2f, .9f, .5f), 0f, .5f, 1.2f);
+        orange = MakeMaterial("Safety orange", new Color(1f, .45f, .1f), 0f, .4f, 0f);
+        cyan = MakeMaterial("Teal identity", new Color(.15f, .75f, .75f), .1f, .5f, 0f);
+        grass = MakeMaterial("Coastal pine needles", new Color(.22f, .32f, .16f), 0f, .1f, 0f);
+        bark = MakeMaterial("Pine bark", new Color(.27f, .2f, .14f), 0f, .1f, 0f);
+        healthSignal = MakeMaterial("Signal / grid health", new Color(.26f, .85f, .6f), 0f, .6f, .7f);
+        burstSignal = MakeMaterial("Signal / battery burst", new Color(.06f, .25f, .29f), 0f, .6f, .08f);
+        responseSignal = MakeMaterial("Signal / demand response", new Color(.07f, .24f, .19f), 0f, .6f, .08f);
+        contractSignal = MakeMaterial("Signal / support contract", new Color(.27f, .23f, .13f), 0f, .6f, .08f);
+        solarFrameMesh = EnergyIslandVisualGeometry.SolarFrame();
+        ownedMeshes.Add(solarFrameMesh);
+
+        CreateNaturalIsland();
+        BuildCoastalLandscape();
+        BuildRealisticHarbour();
+        BuildIndustrialWind();
+        BuildSolar();
+        BuildIndustrialStorage();
+        BuildIndustrialControlCentre();
+        ConfigureCoastalSky();
+        water = MakeMaterial("Coastal sea water", new Color(.09f, .27f, .33f), 0f, .93f, 0f);
+        water.SetFloat("_FlowTime", 0f);
+        Cube("Open sea surface", new Vector3(0f, -.62f, 0f), new Vector3(420f, .02f, 420f), water, sceneRoot);
+
+        SetView(CameraView.Overview);
+        PositionCamera(true);
+        SetFrameRate(targetFrameRate);
+        UpdateTelemetry();
+    }
+
+    /// <summary>
+    /// A copy of the EnergyLit resource; emission above zero lights the base colour by that factor.
+    /// </summary>
+    Material MakeMaterial(string label, Color color, float metallic, float smoothness, float emission)
+    {
+        Material material = new Material(Resources.Load<Material>("EnergyLit")) { name = label };
+        material.SetColor("_BaseColor", color);
+        material.SetFloat("_Metallic", metallic);
+        material.SetFloat("_Smoothness", smoothness);
+        if (emission > 0f) { material.EnableKeyword("_EMISSION"); material.SetColor("_EmissionColor", color * emission); }
+        ownedMaterials.Add(material);
+        return material;
+    }
+
+    /// <summary>
+    /// The texture is loaded by name when the project ships it; the tile size is registered either
+    /// way, so UVs stay in metres.
+    /// </summary>
+    Material MakeSurfaceMaterial(string label, string texture, Color color, float tileMetres, float metallic, float smoothness, float normalStrength)
+    {
+        Material material = MakeMaterial(label, color, metallic, smoothness, 0f);
+        Texture2D albedo = Resources.Load<Texture2D>(texture);
+        if (albedo) material.SetTexture("_BaseMap", albedo);
+        material.SetFloat("_BumpScale", normalStrength);
+        surfaceTiles[material] = tileMetres;
+        return material;
+    }
+
+    /// <summary>
+    /// Flat snow patches on open ground, each a centre and 12 rim points (13 vertices), so the
+    /// weather tick can grow every patch from its own centre.
+    /// </summary>
+    void EnsureEducationSnowCover()
+    {
+        if (educationSnowCoverMesh) return;
+        educationSnowCoverCentres = new[] {
+            new Vector3(-12f, .27f, -8f), new Vector3(4f, .27f, -13f), new Vector3(-14f, .27f, 12f), new Vector3(6f, .27f, 19f),
+            new Vector3(31f, .27f, -12f), new Vector3(-31f, .27f, 2f), new Vector3(-6f, .27f, -22f), new Vector3(30f, .27f, 14f),
+            new Vector3(-28f, .27f, 22f), new Vector3(12f, .27f, -18f), new Vector3(-36f, .27f, -10f), new Vector3(20f, .27f, 22f)
+        };
+        educationSnowCoverBase = new Vector3[educationSnowCoverCentres.Length * 13];
+        int[] triangles = new int[educationSnowCoverCentres.Length * 36];
+        for (int patch = 0; patch < educationSnowCoverCentres.Length; patch++)
+        {
+            int first = patch * 13;
+            educationSnowCoverBase[first] = educationSnowCoverCentres[patch];
+            for (int rim = 0; rim < 12; rim++)
+            {
+                float angle = rim * Mathf.PI / 6f;
+                float radius = 2.1f + Mathf.Sin(rim * 1.9f + patch) * .45f;
+                educationSnowCoverBase[first + rim + 1] = educationSnowCoverCentres[patch] + new Vector3(Mathf.Cos(angle) * radius, 0f, Mathf.Sin(angle) * radius * .8f);
+                // Wound (centre, next, current) like the island pad, so the patch faces up.
+                int t = (patch * 12 + rim) * 3;
+                triangles[t] = first; triangles[t + 1] = first + (rim + 1) % 12 + 1; triangles[t + 2] = first + rim + 1;
+            }
+        }
+        educationSnowCoverVertices = (Vector3[])educationSnowCoverBase.Clone();
+        educationSnowCoverMesh = new Mesh { name = "Education snow cover / 13-vertex patches" };
+        educationSnowCoverMesh.MarkDynamic();
+        educationSnowCoverMesh.vertices = educationSnowCoverVertices;
+        educationSnowCoverMesh.triangles = triangles;
+        educationSnowCoverMesh.RecalculateNormals(); educationSnowCoverMesh.RecalculateBounds();
+        ownedMeshes.Add(educationSnowCoverMesh);
+        Material snow = MakeMaterial("Weather / settled snow", new Color(.9f, .93f, .96f), 0f, .35f, 0f);
+        educationSnowCoverRenderer = MeshObject("Education snow cover", educationSnowCoverMesh, Vector3.zero, Quaternion.identity, snow, sceneRoot).GetComponent<MeshRenderer>();
+        educationSnowCoverRenderer.enabled = false;
+    }
+
     /// <summary>
     /// Builds a closed prism: the eight silhouette points form the front face at z -0.03, and
     /// copies pushed 0.14 forward form the back face. Vertices 0-7 are the front and 8-15 the back.
@@ -220,11 +513,11 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
         var t = new GameObject(name).transform; t.SetParent(parent, false); t.localPosition = pos; return t;
     }
 
-    GameObject Cube(string name, Vector3 pos, Vector3 scale, Material material, Transform parent, bool selectable = false, CameraView view = CameraView.Overview)
-    { return Shape(PrimitiveType.Cube, name, pos, scale, material, parent, selectable, view); }
+    GameObject Cube(string name, Vector3 pos, Vector3 scale, Material material, Transform parent, bool selectable = false, CameraView visibility = CameraView.Overview)
+    { return Shape(PrimitiveType.Cube, name, pos, scale, material, parent, selectable, visibility); }
 
-    GameObject Cylinder(string name, Vector3 pos, Vector3 scale, Material material, Transform parent, bool selectable = false, CameraView view = CameraView.Overview)
-    { return Shape(PrimitiveType.Cylinder, name, pos, scale, material, parent, selectable, view); }
+    GameObject Cylinder(string name, Vector3 pos, Vector3 scale, Material material, Transform parent, bool selectable = false, CameraView visibility = CameraView.Overview)
+    { return Shape(PrimitiveType.Cylinder, name, pos, scale, material, parent, selectable, visibility); }
 
     GameObject Sphere(string name, Vector3 pos, Vector3 scale, Material material, Transform parent)
     { return Shape(PrimitiveType.Sphere, name, pos, scale, material, parent, false, CameraView.Overview); }
