@@ -28,7 +28,7 @@ while (!StandInPlayer.HasQuit && (line = Console.ReadLine()) != null)
             StandInPlayer.Queue(new Event { type = EventType.KeyUp, keyCode = key, alt = alt });
             break;
         case "click":
-            Vector2 at = word.Length > 2 ? new Vector2(Number(1), Number(2)) : island.GetComponent<EnergyShiftHUD>().GetActionCenter(word[1]);
+            Vector2 at = word.Length > 2 ? new Vector2(Number(1), Number(2)) : island.GetComponent<EnergyShiftHUD>() is EnergyShiftHUD hud ? hud.GetActionCenter(word[1]) : new Vector2(-1, -1);
             if (at.x < 0) Console.WriteLine("no such action on screen: " + word[1]);
             Mouse(EventType.MouseDown, at, Vector2.zero);
             Mouse(EventType.MouseUp, at, Vector2.zero);
@@ -43,7 +43,7 @@ while (!StandInPlayer.HasQuit && (line = Console.ReadLine()) != null)
             Mouse(EventType.ScrollWheel, new Vector2(Number(1), Number(2)), new Vector2(0, Number(3)));
             break;
         case "wait":
-            for (float seconds = Frame(); seconds < Number(1); seconds += Frame()) StandInPlayer.RunFrame();
+            for (float seconds = Frame(); seconds < Number(1) && !StandInPlayer.HasQuit; seconds += Frame()) StandInPlayer.RunFrame();
             break;
         case "focus":
             StandInPlayer.SetFocus(word[1] == "on");
@@ -59,7 +59,7 @@ while (!StandInPlayer.HasQuit && (line = Console.ReadLine()) != null)
             Console.WriteLine("unknown command: " + line);
             break;
     }
-    StandInPlayer.RunFrame();
+    if (!StandInPlayer.HasQuit) StandInPlayer.RunFrame();
 }
 // At the end of its input the program runs on until it quits, for 60 s of game time at most.
 for (float seconds = 0; !StandInPlayer.HasQuit && seconds < 60f; seconds += Frame()) StandInPlayer.RunFrame();

@@ -378,7 +378,7 @@ public sealed class EnergyIslandGame : MonoBehaviour
         int repair = -1;
         for (int index = 0; index < 3; index++)
         {
-            bool fault = active && Simulation.Faulted[index];
+            bool fault = active && Simulation.Faulted[index] && Simulation.RepairSeconds[index] <= 0;
             bool repairing = active && Simulation.RepairSeconds[index] > 0;
             // The drone goes to the lowest-numbered station under repair when more than one is
             // being repaired.

@@ -295,7 +295,7 @@ public sealed class EnergyShiftSimulation
         // With a real step the rate is also capped by what is stored or free, so one step cannot
         // overdraw or overfill; Tick(0) only applies the power limit.
         float maxOut = hours > 0f ? Math.Min(limit, storedMWh / hours) : limit;
-        float maxIn = hours > 0f ? Math.Min(limit, (BatteryCapacity - storedMWh) / (ChargeEfficiency * hours)) : limit;
+        float maxIn = hours > 0f ? Math.Min(BatteryLimit, (BatteryCapacity - storedMWh) / (ChargeEfficiency * hours)) : BatteryLimit;
         maxIn = Math.Max(0f, Math.Min(maxIn, WindPower + SolarPower));
         // While the burst runs, a shortfall is covered whatever the mode, so Q never burns energy
         // for nothing in Hold or Charge.

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -10,28 +11,40 @@ using Xunit;
 /// </summary>
 public class CaptureTests
 {
-    static (int code, JsonElement result) Run(string flag, string folder, string file, string capture)
+    /// <summary>Runs the host with its flag and typed input; returns its exit code and what it printed.</summary>
+    internal static (int code, string output) Host(string flag, string input, string work)
     {
-        string work = Path.Combine(Path.GetTempPath(), "energy-island-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(work);
         var start = new ProcessStartInfo("dotnet") { WorkingDirectory = work, RedirectStandardInput = true, RedirectStandardOutput = true };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
         start.ArgumentList.Add(flag);
         using Process process = Process.Start(start);
+        process.StandardInput.Write(input);
         process.StandardInput.Close();
-        process.StandardOutput.ReadToEnd();
+        string output = process.StandardOutput.ReadToEnd();
         Assert.True(process.WaitForExit(120000));
+        return (process.ExitCode, output);
+    }
+
+    static (int code, JsonElement result) Run(string flag, string folder, string file, string capture, string input = "")
+    {
+        string work = Path.Combine(Path.GetTempPath(), "energy-island-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(work);
+        int code = Host(flag, input, work).code;
         string captures = Path.Combine(work, "Screenshots", folder);
         Assert.True(File.Exists(Path.Combine(captures, capture)), capture);
         JsonElement result = JsonDocument.Parse(File.ReadAllText(Path.Combine(captures, file))).RootElement;
         Directory.Delete(work, true);
-        return (process.ExitCode, result);
+        return (code, result);
     }
 
     [Fact]
     public void TheGameQaRunComputesEveryFigureAndFailsOnlyOnTheWindowChecksOffWindows()
     {
-        var (code, result) = Run("-gameSmokeTest", "PlayerQA-v0.4.1", "player-verification.json", "support-active.png");
+        // A wait typed past the quit runs no more frames, so the shift the run started cannot end
+        // and replace the best score that the run put back.
+        StandInPlayer.Reset(clearPrefs: true);
+        var (code, result) = Run("-gameSmokeTest", "PlayerQA-v0.4.1", "player-verification.json", "support-active.png", "wait 200\n");
+        Assert.Contains("EnergyIsland.Game.Best.v2=0", File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt")));
         Assert.Equal(2, code);
         Assert.False(result.GetProperty("passed").GetBoolean());
         Assert.Equal("Running", result.GetProperty("state").GetString());

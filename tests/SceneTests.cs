@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -86,5 +87,12 @@ public class SceneTests
         Island.Key(KeyCode.F);
         Assert.Equal(30, Application.targetFrameRate);
         Assert.True(Island.Shows("Smooth: 30 FPS"));
+
+        // The island alone has no HUD: the host says that a typed action is not on screen.
+        string work = Directory.CreateTempSubdirectory("energy-island-").FullName;
+        var (code, output) = CaptureTests.Host("-demo", "click start\n", work);
+        Directory.Delete(work, true);
+        Assert.Equal(0, code);
+        Assert.Contains("no such action on screen: start", output);
     }
 }

@@ -108,8 +108,13 @@ public class ShiftTests
         Action(KeyCode.E);
         Assert.Equal(0, s.RepairsCompleted);
         Island.Click(game, "station1");
+        Transform beacon = game.GetComponentsInChildren<Transform>().Single(part => part.name == "Station beacon 1");
+        Assert.Equal(.30f, beacon.localScale.x, 3);
         Action(KeyCode.E);
         Assert.True(s.RepairSeconds[1] > 0f);
+        // A beacon under repair stops pulsing and glows faintly again.
+        Island.Frames(1);
+        Assert.Equal(.18f, beacon.localScale.x, 3);
         while (s.RepairSeconds[1] > 0f) Island.Frames(1);
         Assert.False(s.Faulted[1]);
         Assert.Equal(1, s.RepairsCompleted);

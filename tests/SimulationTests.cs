@@ -78,6 +78,15 @@ public class SimulationTests
         Assert.False(shift.BatteryBurst());
         Assert.Equal(0f, shift.BurstSeconds);
 
+        // The burst raises the discharge limit only: charging stays at the battery's rating.
+        EnergyShiftSimulation charging = Shift();
+        charging.SetMode(EnergyShiftSimulation.StorageMode.Charge);
+        charging.Tick(.1f);
+        float rated = charging.BatteryPower;
+        Assert.True(charging.BatteryBurst());
+        charging.Tick(.1f);
+        Assert.Equal(rated, charging.BatteryPower, 3);
+
         EnergyShiftSimulation stormy = Shift(0, 3);
         Until(stormy, 94.1f);
         Assert.True(stormy.Faulted[2]);
