@@ -19,6 +19,7 @@ while (!StandInPlayer.HasQuit && (line = Console.ReadLine()) != null)
     string[] word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     if (word.Length == 0) continue;
     float Number(int index) => float.Parse(word[index], CultureInfo.InvariantCulture);
+    int width = Screen.width, height = Screen.height;
     switch (word[0])
     {
         case "key":
@@ -60,6 +61,8 @@ while (!StandInPlayer.HasQuit && (line = Console.ReadLine()) != null)
             break;
     }
     if (!StandInPlayer.HasQuit) StandInPlayer.RunFrame();
+    // A frame that changed the screen is drawn again at the new size, as the player shows it.
+    if (!StandInPlayer.HasQuit && (Screen.width != width || Screen.height != height)) StandInPlayer.RunFrame();
 }
 // At the end of its input the program runs on until it quits, for 60 s of game time at most.
 for (float seconds = 0; !StandInPlayer.HasQuit && seconds < 60f; seconds += Frame()) StandInPlayer.RunFrame();

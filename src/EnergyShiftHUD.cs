@@ -532,7 +532,7 @@ public sealed class EnergyShiftHUD : MonoBehaviour
         bool canUse = burst ? s.CanBurst : s.CanRespond;
         Panel(r, remaining > 0 ? teal : line);
         string label = burst ? "Q  紧急调频" : "W  需求响应";
-        if (remaining > 0) label = (burst ? "调频生效  " : "响应生效  ") + remaining.ToString("0") + " 秒";
+        if (remaining > 0) label = (burst ? "调频生效  " : "响应生效  ") + Mathf.CeilToInt(remaining) + " 秒";
         else if (cooldown > 0) label += " · " + Mathf.CeilToInt(cooldown) + "s";
         Rect action = new Rect(r.x + 12, r.y + 8, r.width - 24, 31);
         if (Button(action, burst ? "burst" : "response", label, canUse, canUse)) { if (burst) Game.BatteryBurst(); else Game.DemandResponse(); }
@@ -548,7 +548,7 @@ public sealed class EnergyShiftHUD : MonoBehaviour
         // resources when nothing else applies.
         if (burst && s.Faulted[2]) detail = "储能故障，先抢修\n恢复后才可使用调频";
         else if (cooldown > 0 && remaining <= 0) detail = "冷却 " + Mathf.CeilToInt(cooldown) + " 秒后可用\n" + (burst ? "为下一次险情保存电量" : "为下一次响应预留 ¥" + s.ResponseCost);
-        else if (!canUse && remaining <= 0 && cooldown <= 0) detail = burst ? "电量不足，先给电池充电\n至少需要 2.2 MWh" : "资金不足，继续供电获得收益\n需要 ¥" + s.ResponseCost;
+        else if (!canUse && remaining <= 0 && cooldown <= 0 && s.State == EnergyShiftSimulation.Phase.Running) detail = burst ? "电量不足，先给电池充电\n至少需要 2.2 MWh" : "资金不足，继续供电获得收益\n需要 ¥" + s.ResponseCost;
         Text(new Rect(r.x + 13, r.y + 43, r.width - 26, 42), detail, small, remaining > 0 ? teal : muted);
     }
 

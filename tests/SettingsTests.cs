@@ -25,6 +25,13 @@ public class SettingsTests
         Assert.True(Island.Shows("窗口  F11"));
         Assert.Equal(EnergyShiftSimulation.Phase.Running, game.Simulation.State);
         Assert.True(game.Simulation.Elapsed > 0f);
+
+        // From the host, an action typed right after F11 is clicked in the new layout.
+        string work = Directory.CreateTempSubdirectory("energy-island-").FullName;
+        var (code, output) = CaptureTests.Host("", "wait 0.5\nkey F11\nclick learnWind\nwait 1\nscreen\n", work);
+        Directory.Delete(work, true);
+        Assert.Equal(0, code);
+        Assert.Contains("02 主轴与轴承", output);
     }
 
     [Fact]

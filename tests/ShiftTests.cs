@@ -142,6 +142,8 @@ public class ShiftTests
         Assert.True(s.Demand < demand * .9f);
         Action(KeyCode.W);
         Assert.Equal("需求响应不可用：检查调度资金与冷却", game.ActionNotice);
+        while (s.BurstSeconds > .5f) Island.Frames(1);
+        Assert.True(Island.Shows("调频生效  1 秒"));
         Island.Frames(13 * 60);
         Assert.Equal(0f, s.BurstSeconds);
         Assert.Equal(0f, s.ResponseSeconds);
@@ -195,6 +197,8 @@ public class ShiftTests
         Island.Key(KeyCode.Space);
         Assert.Equal(Phase.Paused, s.State);
         Assert.True(Island.Shows("调度已暂停"));
+        // A pause is not a shortfall of stored energy or funds.
+        Assert.False(Island.Shows("电量不足") || Island.Shows("资金不足"));
         float elapsed = s.Elapsed;
         Island.Frames(30);
         Assert.Equal(elapsed, s.Elapsed);
