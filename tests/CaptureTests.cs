@@ -27,8 +27,7 @@ public class CaptureTests
 
     static (int code, JsonElement result) Run(string flag, string folder, string file, string capture, string input = "")
     {
-        string work = Path.Combine(Path.GetTempPath(), "energy-island-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(work);
+        string work = Directory.CreateTempSubdirectory("energy-island-").FullName;
         int code = Host(flag, input, work).code;
         string captures = Path.Combine(work, "Screenshots", folder);
         Assert.True(File.Exists(Path.Combine(captures, capture)), capture);
