@@ -88,8 +88,8 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.sharedMaterials = materials;
         renderer.shadowCastingMode = castsShadow
-            ? UnityEngine.Rendering.ShadowCastingMode.On
-            : UnityEngine.Rendering.ShadowCastingMode.Off;
+            ? ShadowCastingMode.On
+            : ShadowCastingMode.Off;
 
         // Submesh 0 is counted before the loop, which starts at 1, so each submesh is added once;
         // the running total only tracks envTriangles.

@@ -296,7 +296,7 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
     GameObject IndustrialMeshObject(string name, Mesh mesh, Vector3 at, Quaternion rotation, Material material, Transform parent, bool shadows)
     {
         GameObject item = MeshObject(name, mesh, at, rotation, material, parent);
-        ((Renderer)item.GetComponent<MeshRenderer>()).shadowCastingMode = shadows ? ShadowCastingMode.On : ShadowCastingMode.Off;
+        item.GetComponent<MeshRenderer>().shadowCastingMode = shadows ? ShadowCastingMode.On : ShadowCastingMode.Off;
         return item;
     }
     void IndustrialPick(GameObject item, CameraView view)

@@ -312,7 +312,7 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
         for (int i = 0; i < 8; i++) { vertices[i] = silhouette[i]; vertices[i + 8] = silhouette[i] + Vector3.forward * .14f; }
         // Capacity 84 is the exact index count: 6 fan triangles per face times 2 faces, plus 8
         // side quads of 2 triangles, gives 28 triangles of 3 indices each.
-        var triangles = new System.Collections.Generic.List<int>(84);
+        var triangles = new List<int>(84);
         // Cap the single continuous silhouette into a leading triangle fan.
         for (int i = 1; i < 7; i++) { triangles.Add(0); triangles.Add(i); triangles.Add(i + 1); triangles.Add(8); triangles.Add(i + 9); triangles.Add(i + 8); }
         // Each edge i to n becomes a quad of two triangles joining front and back. The % 8 wraps

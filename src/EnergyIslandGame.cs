@@ -15,7 +15,7 @@ public sealed class EnergyIslandGame : MonoBehaviour
     public EnergyLearningController Learning { get; private set; }
     public bool HelpOpen { get; private set; }
     public bool Muted { get; private set; }
-    public bool IsFullscreen { get { return (bool)windowMode && windowMode.IsFullscreen; } }
+    public bool IsFullscreen { get { return windowMode && windowMode.IsFullscreen; } }
     public int BestScore { get; private set; }
     public int SelectedSeed { get; private set; } = 1;
     public string ActionNotice { get; private set; }
@@ -86,10 +86,9 @@ public sealed class EnergyIslandGame : MonoBehaviour
         // Clamped so a long hitch, such as a window drag or a load stall, advances the shift by at
         // most a quarter second instead of jumping through faults and income at once.
         float dt = Mathf.Min(Time.unscaledDeltaTime, 0.25f);
-        float simulationStep = dt;
-        Simulation.Tick(simulationStep);
+        Simulation.Tick(dt);
         if (Simulation.State == EnergyShiftSimulation.Phase.Running || Simulation.State == EnergyShiftSimulation.Phase.Menu)
-            ActionNoticeSeconds = Mathf.Max(0f, ActionNoticeSeconds - simulationStep);
+            ActionNoticeSeconds = Mathf.Max(0f, ActionNoticeSeconds - dt);
         EnergyShiftSimulation.Phase state = Simulation.State;
         World.SetPaused(state == EnergyShiftSimulation.Phase.Paused || state == EnergyShiftSimulation.Phase.Won ||
             state == EnergyShiftSimulation.Phase.Lost);
@@ -290,7 +289,7 @@ public sealed class EnergyIslandGame : MonoBehaviour
             }
             else if (key == KeyCode.Space || key == KeyCode.Escape) TogglePause();
             else if ((Simulation.State == EnergyShiftSimulation.Phase.Menu || Simulation.State == EnergyShiftSimulation.Phase.Running) && (key == KeyCode.Alpha0 || key == KeyCode.R)) ViewOverview();
-            else if ((Simulation.State == EnergyShiftSimulation.Phase.Menu || Simulation.State == EnergyShiftSimulation.Phase.Running) && key >= KeyCode.Alpha1 && key <= KeyCode.Alpha3) SelectStation((int)(key - KeyCode.Alpha1));
+            else if ((Simulation.State == EnergyShiftSimulation.Phase.Menu || Simulation.State == EnergyShiftSimulation.Phase.Running) && key >= KeyCode.Alpha1 && key <= KeyCode.Alpha3) SelectStation(key - KeyCode.Alpha1);
             else if (Simulation.State == EnergyShiftSimulation.Phase.Running && Time.unscaledTime >= actionKeyTime)
             {
                 if (key == KeyCode.E) Repair(SelectedStation);

@@ -365,10 +365,9 @@ public sealed class EnergyShiftHUD : MonoBehaviour
         try
         {
             GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
-            Color opaqueWhite = Color.white;
-            GUI.contentColor = opaqueWhite;
-            GUI.backgroundColor = opaqueWhite;
-            GUI.color = opaqueWhite;
+            GUI.contentColor = Color.white;
+            GUI.backgroundColor = Color.white;
+            GUI.color = Color.white;
             if (learning)
             {
                 // GUI state is restored to the caller's values, undoing any changes made before
@@ -818,7 +817,7 @@ public sealed class EnergyShiftHUD : MonoBehaviour
         // must pass both.
         style.normal.textColor = color; style.alignment = anchor;
         // GUI.enabled is forced on so IMGUI does not dim labels. A null string draws as empty.
-        try { GUI.matrix = Matrix4x4.identity; Color opaque = Color.white; GUI.contentColor = opaque; GUI.color = opaque; GUI.enabled = true; GUI.Label(physical, text ?? "", style); }
+        try { GUI.matrix = Matrix4x4.identity; GUI.contentColor = Color.white; GUI.color = Color.white; GUI.enabled = true; GUI.Label(physical, text ?? "", style); }
         finally { GUI.matrix = oldMatrix; GUI.color = oldColor; GUI.contentColor = oldContent; GUI.enabled = oldEnabled; }
     }
     /// <summary>
