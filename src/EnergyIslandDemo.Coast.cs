@@ -161,9 +161,9 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
         int rowCount = EnvCoastSegments + 1;
         Vector3[] vertices = new Vector3[rowCount * envCoast.Length];
         Vector2[] uv = new Vector2[vertices.Length];
-        var grassIndices = new List<int>();
+        var earthIndices = new List<int>();
         var rockIndices = new List<int>();
-        var wallIndices = new List<int>();
+        var wetRockIndices = new List<int>();
         // The rows run to EnvCoastSegments inclusive, and the last row repeats segment 0. This
         // duplicated seam column lets U keep rising instead of wrapping back to zero.
         for (int row = 0; row <= EnvCoastSegments; row++)
@@ -195,14 +195,14 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
                 // Vertices are laid out ring-major, so a and b are neighbours on one ring and c
                 // and d are the same rows one ring farther out.
                 int a = band * rowCount + segment, b = a + 1, c = a + rowCount, d = c + 1;
-                List<int> target = material == 0 ? grassIndices :
-                    material == 1 ? rockIndices : wallIndices;
+                List<int> target = material == 0 ? earthIndices :
+                    material == 1 ? rockIndices : wetRockIndices;
                 target.AddRange(new[] { a, b, c, b, d, c });
             }
         }
         Mesh coast = EnvMesh("Continuous weathered coastal bank", vertices, uv,
-            new[] { grassIndices.ToArray(), rockIndices.ToArray(),
-                    wallIndices.ToArray() });
+            new[] { earthIndices.ToArray(), rockIndices.ToArray(),
+                    wetRockIndices.ToArray() });
         // This runs after the mesh is built so the duplicated seam rows get matching normals and
         // no lighting seam shows.
         EnvCloseNormals(coast, rowCount, envCoast.Length);
@@ -265,9 +265,9 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
             {
                 // The two tussocks sit on opposite sides of each scrub anchor, at about 1.6 m and
                 // 1.5 m away.
-                Vector3 offset = plantAnchors[index] + new Vector3(clump == 0 ? 1.4f :
+                Vector3 position = plantAnchors[index] + new Vector3(clump == 0 ? 1.4f :
                     -0.9f, 0, clump == 0 ? -.7f : 1.2f);
-                EnvObject("Coastal tussock grass", grass, offset,
+                EnvObject("Coastal tussock grass", grass, position,
                     Quaternion.Euler(0, index * 47 + clump * 60, 0), Vector3.one *
                     (.7f + index % 3 * .16f), new[] { envLeaves, envDryLeaves },
                     sceneRoot, false);

@@ -510,13 +510,13 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
             // ExplorationMotion is copied by value, so clearing transform on the copy leaves the
             // live entry in explorationMotions untouched and the cache holds no reference to an
             // object that will be destroyed.
-            ExplorationMotion storage = motion;
-            storage.transform = null;
+            ExplorationMotion cachedPose = motion;
+            cachedPose.transform = null;
             cached[m] = new ExplorationCachedGroup
             {
                 name = group.name,
                 partIndex = partIndex,
-                pose = storage,
+                pose = cachedPose,
                 anchor = partIndex >= 0 ? explorationAnchors[partIndex] : Vector3.zero,
                 geometry = geometry
             };

@@ -107,9 +107,9 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
             Cube("Container upper frame", new Vector3(0, 3.36f, 0), new Vector3(7.03f, .11f, 2.98f), industrialCladding, bay, false, CameraView.Overview);
             for (int x = -1; x <= 1; x += 2) for (int z = -1; z <= 1; z += 2)
                 Cube("Container structural corner post", new Vector3(x * 3.43f, 2.05f, z * 1.42f), new Vector3(.16f, 2.63f, .16f), industrialTrim, bay, false, CameraView.Overview);
-            for (int x = -1; x <= 1; x += 2)
+            for (int side = -1; side <= 1; side += 2)
                 for (int rib = 0; rib < 20; rib++)
-                    Cube("Shallow pressed steel corrugation", new Vector3(-3.03f + rib * .319f, 2.04f, x * (1.41f + .022f)),
+                    Cube("Shallow pressed steel corrugation", new Vector3(-3.03f + rib * .319f, 2.04f, side * (1.41f + .022f)),
                         new Vector3(.067f, 2.33f, .053f), industrialCladding, bay, false, CameraView.Overview);
             for (int door = 0; door < 2; door++)
             {
@@ -140,11 +140,11 @@ public sealed partial class EnergyIslandDemo : MonoBehaviour
                     float z = ring * .13f;
                     // Fan finger guard wires trace a circle of radius .43 (.1849 = .43²), and each
                     // wire spans the chord at its height, so half-length = sqrt(.43² - z²); with
-                    // ring steps of .13, z tops out at ±.39 and the outer wires get side ≈ .18.
+                    // ring steps of .13, z tops out at ±.39 and the outer wires get half-length ≈ .18.
                     // Max(0, ..) keeps Sqrt off a negative radicand if the spacing is widened past
                     // the radius.
-                    float side = Mathf.Sqrt(Mathf.Max(0, .1849f - z * z));
-                    Beam("Fan finger guard", new Vector3(3.9f, y + z, -side), new Vector3(3.9f, y + z, side), .018f, industrialTrim, bay);
+                    float halfLength = Mathf.Sqrt(Mathf.Max(0, .1849f - z * z));
+                    Beam("Fan finger guard", new Vector3(3.9f, y + z, -halfLength), new Vector3(3.9f, y + z, halfLength), .018f, industrialTrim, bay);
                 }
             }
             for (int slat = 0; slat < 8; slat++)

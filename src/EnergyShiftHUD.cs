@@ -478,9 +478,9 @@ public sealed class EnergyShiftHUD : MonoBehaviour
         DrawEmergency(new Rect(24, top + 216, 220, 88), false);
         DrawEvent(new Rect(width - 294, top, 270, 144));
         DrawContract(new Rect(width - 294, top + 152, 270, 164));
-        float stationTop = 260, stationWidth = width - 570;
-        if (Button(new Rect(stationTop + stationWidth * .5f - 66, bottom - 72, 132, 29), "overview", "返回全景  R", false)) Game.ViewOverview();
-        DrawActionNotice(new Rect(stationTop + 10, bottom - 36, stationWidth - 20, 30));
+        float centerLeft = 260, centerWidth = width - 570;
+        if (Button(new Rect(centerLeft + centerWidth * .5f - 66, bottom - 72, 132, 29), "overview", "返回全景  R", false)) Game.ViewOverview();
+        DrawActionNotice(new Rect(centerLeft + 10, bottom - 36, centerWidth - 20, 30));
         // Three station panels with two 12 px gaps inside 24 px margins: 24 + 3·spacing + 24 + 24
         // = width.
         float spacing = (width - 72f) / 3f;
