@@ -4,8 +4,6 @@ using UnityEngine.Rendering;
 
 public sealed partial class EnergyIslandDemo : MonoBehaviour
 {
-    // ---------- Variable-resolution environment construction -------------
-
     private Mesh EnvVesselDeck()
     {
         float[] length =
